@@ -1,0 +1,163 @@
+using System;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+
+namespace DualZone360
+{
+	/// <summary>
+    /// The loading screen coordinates transitions between the menu system and the
+	/// game itself. Normally one screen will transition off at the same time as
+	/// the next screen is transitioning on, but for larger transitions that can
+	/// take a longer time to load their data, we want the menu system to be entirely
+	/// gone before we start loading the game. This is done as follows:
+	/// 
+	/// - Tell all the existing screens to transition off.
+	/// - Activate a loading screen, which will transition on at the same time.
+	/// - The loading screen watches the state of the previous screens.
+	/// - When it sees they have finished transitioning off, it activates the real
+	///   next screen, which may take a long time to load its data. The loading
+	///   screen will be the only thing displayed while this load is taking place.
+	/// </summary>
+	class LoadingScreen : GameScreen
+	{
+        /// <summary>
+        /// Decides whether the "Loading..." panel is drawn at all.
+        /// </summary>
+        bool loadingIsSlow;
+        /// <summary>
+        /// Set in Draw and acted on in the next Update. This way the switch happens only after a
+        /// frame has been drawn with this screen alone.
+        /// </summary>
+        bool otherScreensAreGone;
+        
+        GameScreen[] screensToLoad;
+
+        Texture2D m_backTexture;
+		#region Initialization
+
+		/// <summary>
+		/// Private, so the only way in is Load, which first tells the old screens to exit. The
+		/// texture comes through the passed manager because the ScreenManager property is not set
+		/// yet.
+		/// </summary>
+		private LoadingScreen(ScreenManager screenManager, bool loadingIsSlow,
+                              GameScreen[] screensToLoad)
+		{
+			this.loadingIsSlow = loadingIsSlow;
+			this.screensToLoad = screensToLoad;
+
+			TransitionOnTime = TimeSpan.FromSeconds(0.5);
+
+            m_backTexture = screenManager.Game.Content.Load<Texture2D>("Images\\popup_small");
+		}
+
+		/// <summary>
+		/// Sends every current screen away and puts a loading screen in
+		/// their place, which brings up the given screens once they are gone.
+		/// </summary>
+		public static void Load(ScreenManager screenManager, bool loadingIsSlow,
+                                PlayerIndex? controllingPlayer,
+                                params GameScreen[] screensToLoad)
+		{
+			// The old screens are told to exit before the loading screen is added, so the loading
+			// screen is never told to exit itself.
+			foreach (GameScreen oldScreen in screenManager.GetScreens())
+			{
+				oldScreen.ExitScreen();
+			}
+
+			LoadingScreen loadingScreen = new LoadingScreen(screenManager, loadingIsSlow,
+                                                            screensToLoad);
+			screenManager.AddScreen(loadingScreen, controllingPlayer);
+		}
+
+		#endregion
+
+		#region Update and Draw
+
+		/// <summary>
+		/// Updates the loading screen.
+		/// </summary>
+        public override void Update(GameTime gameTime, bool otherScreenHasFocus,
+                                    bool coveredByOtherScreen)
+		{
+			base.Update(gameTime, otherScreenHasFocus, coveredByOtherScreen);
+
+			// If all the previous screens have finished transitioning off, it is time to
+			// actually perform the load.
+			if (otherScreensAreGone)
+			{
+                // The loading screen removes itself before adding the new screens. Null entries
+                // are skipped. Each new screen gets the player who started the load.
+                ScreenManager.RemoveScreen(this);
+
+                foreach (GameScreen screen in screensToLoad)
+                {
+                    if (screen != null)
+                    {
+                        ScreenManager.AddScreen(screen, ControllingPlayer);
+                    }
+                }
+				// Once the load has finished, we use ResetElapsedTime to tell the game's
+				// timing mechanism that we have just finished a very long frame, and that
+				// it should not try to catch up.
+                ScreenManager.Game.ResetElapsedTime();
+			}
+		}
+
+
+		/// <summary>
+		/// Draws the loading screen.
+		/// </summary>
+		public override void Draw(GameTime gameTime)
+		{
+			// If we are the only active screen, that means all the previous screens
+			// must have finished transitioning off. We check for this in the Draw
+			// method, rather than in Update, because it isn't enough just for the
+			// screens to be gone: in order for the transition to look good we must
+			// have actually drawn a frame without them before we perform the load.
+            if ((ScreenState == ScreenState.Active) &&
+                (ScreenManager.GetScreens().Length == 1))
+			{
+				otherScreensAreGone = true;
+			}
+
+			// The gameplay screen takes a while to load, so we display a loading
+			// message while that is going on, but the menus load very quickly, and
+			// it would look silly if we flashed this up for just a fraction of a
+			// second while returning from the game to the menus. This parameter
+			// tells us how long the loading is going to take, so we know whether
+			// to bother drawing the message.
+			if (loadingIsSlow)
+			{
+                SpriteBatch spriteBatch = ScreenManager.SpriteBatch;
+                SpriteFont font = ScreenManager.Font;
+
+                Viewport viewport = ScreenManager.GraphicsDevice.Viewport;
+
+                Vector2 viewportSize = new Vector2(viewport.Width, viewport.Height);
+
+                Vector2 textSize = font.MeasureString("Loading...");
+                // Centres the text. For example, a 1280x720 viewport and 200x40 text gives (540,
+                // 340).
+                Vector2 textPosition = (viewportSize - textSize) / 2;
+
+				Color color = new Color(255, 255, 255, TransitionAlpha);
+
+                // Draw the text.
+                spriteBatch.Begin();
+                
+                // The panel is centred the same way and drawn before the text, which sits on top.
+                // Both fade with TransitionAlpha.
+                spriteBatch.Draw(m_backTexture, viewportSize / 2.0f - new Vector2(m_backTexture.Width, m_backTexture.Height) / 2.0f , color);
+                
+                spriteBatch.DrawString(font, "Loading...", textPosition, color);
+                
+                spriteBatch.End();
+			}
+
+		}
+
+		#endregion
+	}
+}

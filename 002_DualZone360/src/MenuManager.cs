@@ -1,0 +1,12 @@
+namespace DualZone360
+{
+    /// <summary>
+    /// Holds no state or behaviour; constructing it does nothing at all.
+    /// </summary>
+    class MenuManager
+    {
+        public MenuManager()
+        {
+        }
+    }
+}
