@@ -239,7 +239,7 @@ namespace DualZone360
             float scaleOption = .75f;
 
             Vector2 v2fPosition, v2fAuxOrigin;
-            Color colorOption = new Color(255, 255, 255, TransitionAlpha);
+            Color colorOption = new Color(255, 255, 255, (int)TransitionAlpha);
                    
 
             spriteBatch.Begin();
@@ -267,7 +267,7 @@ namespace DualZone360
 
             // The shadow is drawn first, offset by one pixel, so the main text covers all but its
             // edge.
-            spriteBatch.DrawString(ScreenManager.Font, buttonInteraction, v2fPosition + Vector2.One, new Color(0, 0, 0, TransitionAlpha),
+            spriteBatch.DrawString(ScreenManager.Font, buttonInteraction, v2fPosition + Vector2.One, new Color(0, 0, 0, (int)TransitionAlpha),
                 0.0f, v2fAuxOrigin, scaleOption, SpriteEffects.None, 0.0f);
 
 

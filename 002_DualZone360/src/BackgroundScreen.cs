@@ -99,7 +99,7 @@ namespace DualZone360
 
             // Blending is off, so the image overwrites the whole back buffer. This is why it must
             // be drawn beneath every other screen.
-            spriteBatch.Begin(SpriteBlendMode.None);
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.Opaque);
             spriteBatch.Draw(backgroundTexture, fullscreen,
                              new Color(fade, fade, fade));
 

@@ -79,7 +79,7 @@ namespace DualZone360
              Viewport viewport = ScreenManager.GraphicsDevice.Viewport;
 
              spriteBatch.Begin();
-             Color color = Microsoft.Xna.Framework.Graphics.Color.WhiteSmoke;
+             Color color = Microsoft.Xna.Framework.Color.WhiteSmoke;
              Color titleColor = Color.Black;
             
              color.A = TransitionAlpha;

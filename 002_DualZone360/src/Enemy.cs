@@ -236,7 +236,6 @@ namespace DualZone360
                     currentEffect.Parameters["g_SpecularEnable"].SetValue(true);
                     currentEffect.Parameters["g_ReflectionEnable"].SetValue(true);
                     currentEffect.Parameters["g_IllumEnable"].SetValue(true);
-                    currentEffect.CommitChanges();
                 }
                 mesh.Draw();
             }

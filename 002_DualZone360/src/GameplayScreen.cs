@@ -231,7 +231,7 @@ namespace DualZone360
             {
                 // When both pads drop in the same frame, the message names player 1.
                 string sPlayerNum = playerOne_Disconnected ? "1" : "2";
-                ScreenManager.AddScreen(new PauseMenuScreen(m_GameMode, false, "Player " + sPlayerNum + " Disconnected", "Resume Game", m_Game, m_Graphics), PlayerIndex.One);
+                ScreenManager.AddScreen(new PauseMenuScreen(m_GameMode, false, "Player " + sPlayerNum + " Disconnected", "Resume Game", m_Game, m_Graphics), null);
             }
             else
             {
@@ -247,7 +247,7 @@ namespace DualZone360
         {            
             // The depth buffer is turned back on every frame because other screens' drawing can
             // leave it disabled.
-            ScreenManager.GraphicsDevice.RenderState.DepthBufferEnable = true;
+            ScreenManager.GraphicsDevice.DepthStencilState = DepthStencilState.Default;
             ScreenManager.GraphicsDevice.Clear(ClearOptions.Target, Color.Black, 0, 0);// Clear the device at the beginning of the frame
 
             SpriteBatch spriteBatch = ScreenManager.SpriteBatch;            

@@ -142,7 +142,7 @@ namespace DualZone360
                 // 340).
                 Vector2 textPosition = (viewportSize - textSize) / 2;
 
-				Color color = new Color(255, 255, 255, TransitionAlpha);
+				Color color = new Color(255, 255, 255, (int)TransitionAlpha);
 
                 // Draw the text.
                 spriteBatch.Begin();

@@ -21,18 +21,10 @@ namespace DualZone360
 
         public static readonly VertexElement[] VertexElements =
         {
-            new VertexElement( 0, 0, VertexElementFormat.Vector3,
-                                   VertexElementMethod.Default,
-                                   VertexElementUsage.Position, 0 ),
-            new VertexElement( 0, 12, VertexElementFormat.Vector3,
-                                  VertexElementMethod.Default,
-                                  VertexElementUsage.Normal, 0 ),
-            new VertexElement( 0, 24, VertexElementFormat.Color,
-                                      VertexElementMethod.Default,
-                                      VertexElementUsage.Color, 0 ),
-            new VertexElement( 0, 28, VertexElementFormat.Single,
-                                      VertexElementMethod.Default,
-                                      VertexElementUsage.TextureCoordinate, 0 ),
+            new VertexElement( 0, VertexElementFormat.Vector3, VertexElementUsage.Position, 0 ),
+            new VertexElement( 12, VertexElementFormat.Vector3, VertexElementUsage.Normal, 0 ),
+            new VertexElement( 24, VertexElementFormat.Color, VertexElementUsage.Color, 0 ),
+            new VertexElement( 28, VertexElementFormat.Single, VertexElementUsage.TextureCoordinate, 0 ),
         };
 
         /// <summary>
@@ -102,8 +94,8 @@ namespace DualZone360
             foreach (Particle2d pParticle in m_aParticles)
             {
                 // The origin is Vector2.Zero, so centring comes only from the subtracted offset.
-                sb.Draw(m_ParticleTexture, pParticle.m_v2fPosition - v2fTextCenter*pParticle.m_v2fScale, null, new Microsoft.Xna.Framework.Graphics.Color(pParticle.m_Color, pParticle.m_fAlpha), 0.0f, Vector2.Zero, pParticle.m_v2fScale, SpriteEffects.None, 0.0f);
-                sb.Draw(m_ParticleTexture2, pParticle.m_v2fPosition - v2fTextCenter2 * pParticle.m_v2fScale, null, new Microsoft.Xna.Framework.Graphics.Color(Color.White, pParticle.m_fAlpha), 0.0f, Vector2.Zero, pParticle.m_v2fScale, SpriteEffects.None, 0.0f);
+                sb.Draw(m_ParticleTexture, pParticle.m_v2fPosition - v2fTextCenter*pParticle.m_v2fScale, null, new Microsoft.Xna.Framework.Color(pParticle.m_Color, pParticle.m_fAlpha), 0.0f, Vector2.Zero, pParticle.m_v2fScale, SpriteEffects.None, 0.0f);
+                sb.Draw(m_ParticleTexture2, pParticle.m_v2fPosition - v2fTextCenter2 * pParticle.m_v2fScale, null, new Microsoft.Xna.Framework.Color(Color.White, pParticle.m_fAlpha), 0.0f, Vector2.Zero, pParticle.m_v2fScale, SpriteEffects.None, 0.0f);
             }
             sb.End();
         }

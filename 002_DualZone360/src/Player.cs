@@ -184,7 +184,6 @@ namespace DualZone360
                     currentEffect.Parameters["g_ReflectionEnable"].SetValue(true);
                     currentEffect.Parameters["g_IllumEnable"].SetValue(true);
 
-                    currentEffect.CommitChanges();
                 }
                 mesh.Draw();
             }

@@ -112,9 +112,8 @@ namespace DualZone360
                         effect.Parameters["g_SpecularEnable"].SetValue(true);
                     }
 
-                    // Every parameter must be set and committed before mesh.Draw, which renders
+                    // Every parameter must be set before mesh.Draw, which renders
                     // with whatever each effect currently holds.
-                    effect.CommitChanges();
                 }
                 mesh.Draw();
             }

@@ -571,8 +571,8 @@ namespace DualZone360
             {
                 Vector2 titlePosition = new Vector2(viewport.Width / 2 - 50, viewport.Height / 3);
                 Vector2 titleOrigin = font.MeasureString(menuTitle) / 2;
-                Color titleColor = new Color(255, 255, 255, TransitionAlpha);
-                Color titleColorBrown = new Color(0, 0, 0, TransitionAlpha);
+                Color titleColor = new Color(255, 255, 255, (int)TransitionAlpha);
+                Color titleColorBrown = new Color(0, 0, 0, (int)TransitionAlpha);
                 float titleScale = 1.25f;
 
                 titlePosition.Y -= transitionOffset * 100;

@@ -147,7 +147,7 @@ namespace DualZone360
 
             byte fade = TransitionAlpha;
 
-            spriteBatch.Begin(SpriteBlendMode.None);
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.Opaque);
     
             // Once the fade starts, m_fAlpha replaces TransitionAlpha. The byte cast truncates, so
             // 127.5 becomes 127.

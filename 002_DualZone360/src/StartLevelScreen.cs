@@ -218,7 +218,7 @@ namespace DualZone360
             float fPulsateSin = (float)Math.Sin(time * 6) + 1;
             float scale = 0.5f + fPulsateSin * 0.05f;
             float buttonSize = 0.75f;
-            Color buttonColor = new Color(255, 255, 255, TransitionAlpha);
+            Color buttonColor = new Color(255, 255, 255, (int)TransitionAlpha);
             Vector2 aButtonPos;
 
             SpriteFont buttonsFont = ScreenManager.FontButtons;
