@@ -566,6 +566,8 @@ namespace DualZone360
                         SignedInGamer player = SignedInGamer.SignedInGamers[m_GameData.m_Player2];
                         if( null != player )
                         {
+                            if( EGameMode.EGM_COOP == m_GameData.m_eGameMode )
+                            {
                             m_PlayerData2.m_bNewLevelAward = true;
                             // If not completed, then check
                             int iCurrentAward = m_PlayerData2.m_SaveData.m_aLevelCooperativeAwards[m_iCurrentLevel-1];
@@ -624,6 +626,7 @@ namespace DualZone360
                                 }
                                 // Flush changes
                                 bDataChanged = true;
+                            }
                             }
                             // Player 2 data is always stored
                             bDataChanged = true;
