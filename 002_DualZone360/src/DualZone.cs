@@ -25,7 +25,8 @@ namespace DualZone360
             Content.RootDirectory = "Content";
             m_Graphics.PreferredBackBufferWidth = 1280;
             m_Graphics.PreferredBackBufferHeight = 720;
-            m_Graphics.PreferMultiSampling = true;
+            // MonoGame asks for 32 samples before the device exists, which no GL context offers.
+            m_Graphics.PreferMultiSampling = false;
             m_Graphics.ApplyChanges();
 
             m_ScreenManager = new ScreenManager(this);

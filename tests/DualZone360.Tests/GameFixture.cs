@@ -1,0 +1,163 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.ExceptionServices;
+using System.Threading;
+using DualZone360;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Graphics;
+using Xunit;
+
+namespace DualZone360.Tests
+{
+    /// <summary>
+    /// The one DualZone game of the test run (MonoGame allows one Game per process). It lives on
+    /// its own thread, which owns the GL context; tests hand work to that thread and step the
+    /// game one frame at a time, pumping SDL's events first as the game's own loop does.
+    /// </summary>
+    public sealed class GameFixture : IDisposable
+    {
+        readonly BlockingCollection<Action> m_Work = new BlockingCollection<Action>();
+        Thread m_Thread;
+        readonly MethodInfo m_PumpEvents;
+        readonly object m_Platform;
+
+        public DualZone Game { get; private set; }
+        public string SaveDir { get; } = Path.Combine(Path.GetTempPath(), "dualzone-tests-" + Environment.ProcessId);
+
+        public GameFixture()
+        {
+            Environment.SetEnvironmentVariable("DUALZONE_SAVE_DIR", SaveDir);
+            m_Thread = new Thread(() => { foreach (Action work in m_Work.GetConsumingEnumerable()) work(); });
+            m_Thread.IsBackground = true;
+            m_Thread.Start();
+            Run(() => Game = new DualZone());
+            m_Platform = typeof(Game).GetField("Platform", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Game);
+            m_PumpEvents = m_Platform.GetType().GetMethod("SdlRunLoop", BindingFlags.NonPublic | BindingFlags.Instance);
+
+            // The screens seen from the first frame until the main menu is up.
+            while (!Run(() => IsAtMainMenu()))
+            {
+                Frames(1);
+                string[] names = Run(() => ScreenNames());
+                if (StartScreens.Count == 0 || !StartScreens[StartScreens.Count - 1].SequenceEqual(names))
+                    StartScreens.Add(names);
+                Assert.True(StartScreens.Count < 20 && Run(() => Game.Components.Count) > 0);
+            }
+        }
+
+        public List<string[]> StartScreens { get; } = new List<string[]>();
+
+        public GraphicsDeviceManager Graphics
+        {
+            get { return (GraphicsDeviceManager)Game.Services.GetService(typeof(IGraphicsDeviceService)); }
+        }
+
+        bool IsAtMainMenu()
+        {
+            GameScreen[] screens = Screens.GetScreens();
+            return screens.Length == 2 && screens[1] is MainMenuScreen && screens[1].ScreenState == ScreenState.Active;
+        }
+
+        /// <summary>
+        /// Brings the game back to its main menu the way the game itself does (a loading screen
+        /// with the background and the main menu), with trial mode on and no saves.
+        /// </summary>
+        public void ToMainMenu()
+        {
+            Run(() =>
+            {
+                Guide.SimulateTrialMode = true;
+                if (Directory.Exists(SaveDir))
+                    Directory.Delete(SaveDir, true);
+                if (!IsAtMainMenu())
+                    LoadingScreen.Load(Screens, false, null, new BackgroundScreen(), new MainMenuScreen(Game, Graphics));
+            });
+            Until(() => IsAtMainMenu());
+        }
+
+        internal static List<MenuEntry> Entries(MenuScreen screen)
+        {
+            return (List<MenuEntry>)typeof(MenuScreen).GetField("menuEntries", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(screen);
+        }
+
+        public void Run(Action work)
+        {
+            Run<object>(() => { work(); return null; });
+        }
+
+        public T Run<T>(Func<T> work)
+        {
+            if (Thread.CurrentThread == m_Thread)
+                return work();
+            T result = default(T);
+            ExceptionDispatchInfo error = null;
+            using (ManualResetEventSlim done = new ManualResetEventSlim())
+            {
+                m_Work.Add(() =>
+                {
+                    try { result = work(); }
+                    catch (Exception e) { error = ExceptionDispatchInfo.Capture(e); }
+                    finally { done.Set(); }
+                });
+                done.Wait();
+            }
+            error?.Throw();
+            return result;
+        }
+
+        /// <summary>Steps the game n frames.</summary>
+        public void Frames(int n)
+        {
+            Run(() =>
+            {
+                for (int i = 0; i < n; i++)
+                {
+                    m_PumpEvents.Invoke(m_Platform, null);
+                    Game.RunOneFrame();
+                }
+            });
+        }
+
+        /// <summary>Steps the game until the condition holds (checked on the game thread).</summary>
+        public void Until(Func<bool> condition, int maxFrames = 1200)
+        {
+            for (int i = 0; i < maxFrames; i++)
+            {
+                if (Run(condition))
+                    return;
+                Frames(1);
+            }
+            Assert.Fail("condition not met in " + maxFrames + " frames; screens: " + string.Join(", ", Run(() => ScreenNames())));
+        }
+
+        public ScreenManager Screens
+        {
+            get { return Game.Components.OfType<ScreenManager>().First(); }
+        }
+
+        public string[] ScreenNames()
+        {
+            return Screens.GetScreens().Select(s => s.GetType().Name).ToArray();
+        }
+
+        internal T Top<T>() where T : GameScreen
+        {
+            return Run(() => Screens.GetScreens().OfType<T>().LastOrDefault());
+        }
+
+        public void Dispose()
+        {
+            m_Work.CompleteAdding();
+        }
+    }
+
+    [CollectionDefinition("Game")]
+    public class GameCollection : ICollectionFixture<GameFixture>
+    {
+    }
+}
