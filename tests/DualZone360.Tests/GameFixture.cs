@@ -38,6 +38,8 @@ namespace DualZone360.Tests
             Run(() => Game = new DualZone());
             m_Platform = typeof(Game).GetField("Platform", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Game);
             m_PumpEvents = m_Platform.GetType().GetMethod("SdlRunLoop", BindingFlags.NonPublic | BindingFlags.Instance);
+            // Two virtual pads, One and Two, as the players' pads.
+            Run(() => { VirtualGamePads.Attach(); VirtualGamePads.Attach(); });
 
             // The screens seen from the first frame until the main menu is up.
             while (!Run(() => IsAtMainMenu()))
@@ -78,6 +80,21 @@ namespace DualZone360.Tests
                     LoadingScreen.Load(Screens, false, null, new BackgroundScreen(), new MainMenuScreen(Game, Graphics));
             });
             Until(() => IsAtMainMenu());
+        }
+
+        /// <summary>Presses and releases a pad button (0 A, 1 B, 6 Start, 11-14 DPad).</summary>
+        public void Press(int pad, int button)
+        {
+            Run(() => VirtualGamePads.SetButton(pad, button, true));
+            Frames(2);
+            Run(() => VirtualGamePads.SetButton(pad, button, false));
+            Frames(2);
+        }
+
+        /// <summary>Sets a stick axis (0/1 left X/Y, 2/3 right X/Y; Y positive is down) from -1 to 1.</summary>
+        public void Stick(int pad, int axis, float value)
+        {
+            Run(() => VirtualGamePads.SetAxis(pad, axis, (short)(value * short.MaxValue)));
         }
 
         internal static List<MenuEntry> Entries(MenuScreen screen)
