@@ -1,6 +1,7 @@
 // Stand-in for the bloom post-process (the XNA BloomPostprocess sample). Its shaders cannot be
 // compiled here (MonoGame's effect compiler needs Wine), so it adds no glow: the frame is left
 // as the screens drew it.
+using System.Linq;
 using Microsoft.Xna.Framework;
 
 namespace BloomPostprocess
@@ -19,29 +20,13 @@ namespace BloomPostprocess
     }
 
     /// <summary>
-    /// A named preset; the glow values are left out, since nothing uses them.
+    /// A preset; no glow values, since nothing uses them.
     /// </summary>
     public class BloomSettings
     {
-        public string Name { get; private set; }
-
-        public BloomSettings(string name)
-        {
-            Name = name;
-        }
-
         /// <summary>
-        /// The sample's six presets and the seventh the splash screen asks for.
+        /// Seven presets: the splash screen asks for the seventh.
         /// </summary>
-        public static BloomSettings[] PresetSettings =
-        {
-            new BloomSettings("Default"),
-            new BloomSettings("Soft"),
-            new BloomSettings("Desaturated"),
-            new BloomSettings("Saturated"),
-            new BloomSettings("Blurry"),
-            new BloomSettings("Subtle"),
-            new BloomSettings("Splash"),
-        };
+        public static BloomSettings[] PresetSettings = Enumerable.Range(0, 7).Select(i => new BloomSettings()).ToArray();
     }
 }
