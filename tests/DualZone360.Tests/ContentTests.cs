@@ -47,7 +47,7 @@ namespace DualZone360.Tests
         {
             m_Game.ToMainMenu();
             m_Game.Run(() => VirtualGamePads.SetButton(0, 12, true));
-            m_Game.Until(() => Play.Get<System.Collections.Generic.List<Cue>>(m_Game.Screens.m_AudioEngine, "ActiveCues").Any(c => c.Name == "Interface_OptionChange"), 3);
+            m_Game.Until(() => GameFixture.Field<System.Collections.Generic.List<Cue>>(m_Game.Screens.m_AudioEngine, "ActiveCues").Any(c => c.Name == "Interface_OptionChange"), 3);
             m_Game.Run(() => VirtualGamePads.SetButton(0, 12, false));
             m_Game.Press(0, 11);
         }
@@ -60,12 +60,12 @@ namespace DualZone360.Tests
         public void APlayedFrameShowsTheArenaAndBothShips()
         {
             m_Game.ToMainMenu();
-            Play.Mode(m_Game, 0);
+            m_Game.ToMode(0);
             m_Game.Press(0, 0);
-            Play.StartLevel(m_Game);
+            m_Game.AcceptBriefing();
             Color[] frame = Play.Frame(m_Game);
-            Vector2[] at = m_Game.Run(() => new[] { Play.Get<Player>(Play.Mode(m_Game), "m_Ship1").m_v3fPosition,
-                                                    Play.Get<Player>(Play.Mode(m_Game), "m_Ship2").m_v3fPosition, Vector3.Zero }
+            Vector2[] at = m_Game.Run(() => new[] { GameFixture.Field<Player>(m_Game.Mode, "m_Ship1").m_v3fPosition,
+                                                    GameFixture.Field<Player>(m_Game.Mode, "m_Ship2").m_v3fPosition, Vector3.Zero }
                                                  .Select(p => Play.OnScreen(m_Game, p)).ToArray());
             Assert.True(Near(frame, at[0], c => c.R > 2 * c.G && c.R > 2 * c.B), "red ship");
             Assert.True(Near(frame, at[1], c => c.B > 2 * c.R && c.B > 2 * c.G), "blue ship");

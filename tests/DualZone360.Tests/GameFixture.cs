@@ -66,8 +66,8 @@ namespace DualZone360.Tests
         }
 
         /// <summary>
-        /// Brings the game back to its main menu the way the game itself does (a loading screen
-        /// with the background and the main menu), with trial mode on and no saves.
+        /// Brings up a new main menu the way the game itself does (a loading screen with the
+        /// background and the main menu), with trial mode on and no saves.
         /// </summary>
         public void ToMainMenu()
         {
@@ -76,10 +76,80 @@ namespace DualZone360.Tests
                 Guide.SimulateTrialMode = true;
                 if (Directory.Exists(SaveDir))
                     Directory.Delete(SaveDir, true);
-                if (!IsAtMainMenu())
-                    LoadingScreen.Load(Screens, false, null, new BackgroundScreen(), new MainMenuScreen(Game, Graphics));
+                LoadingScreen.Load(Screens, false, null, new BackgroundScreen(), new MainMenuScreen(Game, Graphics));
             });
             Until(() => IsAtMainMenu());
+        }
+
+        /// <summary>Steps until the topmost screen is a T and active.</summary>
+        internal void WaitFor<T>() where T : GameScreen
+        {
+            Until(() => Screens.GetScreens().Last() is T top && top.ScreenState == ScreenState.Active);
+        }
+
+        /// <summary>
+        /// From the main menu: Play and a game mode entry (0 Campaign, 1 Cooperative, 2 Panic,
+        /// 3 Panic Cooperative), with pad Two pressing Start to join the cooperative ones; ends on
+        /// Select Level, or in play for the panic modes.
+        /// </summary>
+        public void ToMode(int mode)
+        {
+            Press(0, 0);
+            WaitFor<GameModeScreen>();
+            for (int i = 0; i < mode; i++)
+                Press(0, 12);
+            Press(0, 0);
+            if (mode % 2 == 1)
+            {
+                WaitFor<AskNewPlayerScreen>();
+                Press(1, 6);
+            }
+            if (mode >= 2)
+            {
+                WaitFor<GameplayScreen>();
+                return;
+            }
+            WaitFor<SelectLevelScreen>();
+            Until(() => Entries(Top<SelectLevelScreen>()).Count > 0);
+        }
+
+        /// <summary>From the main menu into play at level 1 of a mode (see ToMode).</summary>
+        public void StartPlay(int mode)
+        {
+            ToMode(mode);
+            if (mode < 2)
+            {
+                Press(0, 0);
+                AcceptBriefing();
+            }
+        }
+
+        /// <summary>Accepts the start-of-level briefing, until play is on.</summary>
+        public void AcceptBriefing()
+        {
+            WaitFor<StartLevelScreen>();
+            Press(0, 0);
+            WaitFor<GameplayScreen>();
+        }
+
+        /// <summary>
+        /// A private field of the game's: the screens and GameMode keep the pieces of play
+        /// private and offer no accessor.
+        /// </summary>
+        internal static T Field<T>(object owner, string name)
+        {
+            for (Type type = owner.GetType(); ; type = type.BaseType)
+            {
+                FieldInfo field = type.GetField(name, BindingFlags.NonPublic | BindingFlags.Instance);
+                if (field != null)
+                    return (T)field.GetValue(owner);
+            }
+        }
+
+        /// <summary>The GameMode of the game in play.</summary>
+        internal GameMode Mode
+        {
+            get { return Field<GameMode>(Top<GameplayScreen>(), "m_GameMode"); }
         }
 
         /// <summary>Presses and releases a pad button (0 A, 1 B, 6 Start, 11-14 DPad).</summary>
@@ -99,7 +169,7 @@ namespace DualZone360.Tests
 
         internal static List<MenuEntry> Entries(MenuScreen screen)
         {
-            return (List<MenuEntry>)typeof(MenuScreen).GetField("menuEntries", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(screen);
+            return Field<List<MenuEntry>>(screen, "menuEntries");
         }
 
         public void Run(Action work)

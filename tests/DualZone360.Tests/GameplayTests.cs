@@ -30,49 +30,14 @@ namespace DualZone360.Tests
                 m_Game.Stick(axis / 4, axis % 4, 0);
         }
 
-        // GameplayScreen and GameMode keep the pieces of play private and offer no accessor.
         static T Field<T>(object owner, string name)
         {
-            return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+            return GameFixture.Field<T>(owner, name);
         }
 
-        GameMode Mode { get { return Field<GameMode>(m_Game.Top<GameplayScreen>(), "m_GameMode"); } }
+        GameMode Mode { get { return m_Game.Mode; } }
         Player Ship(int i) { return Field<Player>(Mode, "m_Ship" + i); }
         World World { get { return Field<World>(Mode, "m_World"); } }
-
-        void WaitTop<T>() where T : GameScreen
-        {
-            m_Game.Until(() => m_Game.Screens.GetScreens().Last() is T screen && screen.ScreenState == ScreenState.Active);
-        }
-
-        /// <summary>
-        /// From the main menu: Play, mode entry (0 Campaign, 1 Cooperative, 2 Panic, 3 Panic
-        /// Cooperative), pad Two's Start on the co-op popup, level 1 and its briefing.
-        /// </summary>
-        void StartPlay(int mode, bool acceptBriefing = true)
-        {
-            m_Game.Press(0, 0);
-            WaitTop<GameModeScreen>();
-            for (int i = 0; i < mode; i++)
-                m_Game.Press(0, 12);
-            m_Game.Press(0, 0);
-            if (mode % 2 == 1)
-            {
-                WaitTop<AskNewPlayerScreen>();
-                m_Game.Press(1, 6);
-            }
-            if (mode < 2)
-            {
-                WaitTop<SelectLevelScreen>();
-                m_Game.Until(() => GameFixture.Entries(m_Game.Top<SelectLevelScreen>()).Count > 0);
-                m_Game.Press(0, 0);
-                WaitTop<StartLevelScreen>();
-                if (!acceptBriefing)
-                    return;
-                m_Game.Press(0, 0);
-            }
-            WaitTop<GameplayScreen>();
-        }
 
         string SavePath(string name)
         {
@@ -93,7 +58,7 @@ namespace DualZone360.Tests
         public void CampaignShipsFollowTheSticksInsideTheArena()
         {
             m_Game.ToMainMenu();
-            StartPlay(0);
+            m_Game.StartPlay(0);
             Assert.Equal((1, 5, new Vector3(-25, 1, 0), new Vector3(25, 1, 0)),
                          m_Game.Run(() => (Mode.GetCurrentLevel(), Field<Level>(Mode, "m_Level").GetEnemiesLeft(), Ship(1).m_v3fPosition, Ship(2).m_v3fPosition)));
 
@@ -114,7 +79,7 @@ namespace DualZone360.Tests
         public void TrailKillsTheOtherShipsEnemies()
         {
             m_Game.ToMainMenu();
-            StartPlay(2);
+            m_Game.StartPlay(2);
             Enemy prey = m_Game.Run(() => World.AddEnemy("Enemy", EEnemyType.ENEMY_BLUE, Ship(2), 0));
             Enemy own = m_Game.Run(() => World.AddEnemy("Enemy", EEnemyType.ENEMY_RED, Ship(1), 0));
             m_Game.Stick(0, 1, -0.5f);
@@ -143,7 +108,7 @@ namespace DualZone360.Tests
         public void ClearedLevelIsSavedAndTheNextFollows()
         {
             m_Game.ToMainMenu();
-            StartPlay(0);
+            m_Game.StartPlay(0);
             m_Game.Run(() =>
             {
                 for (int i = 0; i < 5; i++)
@@ -153,7 +118,7 @@ namespace DualZone360.Tests
             });
             m_Game.Until(() => Mode.GetCurrentLevel() == 2, 400);
             Assert.Equal(2, Save("Player 1").m_iMaxLevel);
-            WaitTop<StartLevelScreen>();
+            m_Game.WaitFor<StartLevelScreen>();
             Assert.Equal(new[] { 3, 4, 5, 6, 7, 8, 9, 10, 30 },
                          m_Game.Run(() => Enumerable.Range(0, 9).Select(i => { Mode.StartNextLevel(); return Mode.GetCurrentLevel(); }).ToArray()));
         }
@@ -165,7 +130,7 @@ namespace DualZone360.Tests
         public void HitCostsALifeAndTheLastIsGameOver()
         {
             m_Game.ToMainMenu();
-            StartPlay(0);
+            m_Game.StartPlay(0);
             Enemy sharpen = m_Game.Run(() => World.AddEnemy("Enemy", EEnemyType.ENEMY_SHARPEN, null, 0));
             m_Game.Run(() => sharpen.m_v3fDirection = Vector3.Zero);
             m_Game.Until(() => !Ship(1).IsInvulnerable() && !sharpen.IsSpawning(), 400);
@@ -188,7 +153,7 @@ namespace DualZone360.Tests
             m_Game.Frames(1);
             Assert.Equal(0, m_Game.Run(() => Ship(2).m_iLives));
             Assert.True(m_Game.Run(() => Mode.IsGameOver()));
-            WaitTop<PauseMenuScreen>();
+            m_Game.WaitFor<PauseMenuScreen>();
         }
 
         /// <summary>
@@ -203,13 +168,13 @@ namespace DualZone360.Tests
             Directory.CreateDirectory(Path.GetDirectoryName(SavePath("Player 1")));
             using (FileStream file = File.Create(SavePath("Player 1")))
                 new XmlSerializer(typeof(SaveGame)).Serialize(file, old);
-            StartPlay(2);
+            m_Game.StartPlay(2);
             Enemy prey = m_Game.Run(() => World.AddEnemy("Enemy", EEnemyType.ENEMY_BLUE, Ship(2), 0));
             m_Game.Until(() => !prey.IsSpawning());
             m_Game.Run(() => prey.m_v3fPosition = Ship(1).m_v3fPosition);
             m_Game.Frames(1);
             m_Game.Run(() => { for (int i = 0; i < 3; i++) Ship(1).Die(); });
-            WaitTop<PauseMenuScreen>();
+            m_Game.WaitFor<PauseMenuScreen>();
 
             PlayerData player = m_Game.Run(() => Field<PlayerData>(Mode, "m_PlayerData1"));
             Assert.Equal(1, player.m_iPanicSoloKills);
@@ -226,7 +191,7 @@ namespace DualZone360.Tests
         public void CooperativeMovesEachShipFromItsOwnPad()
         {
             m_Game.ToMainMenu();
-            StartPlay(1);
+            m_Game.StartPlay(1);
             m_Game.Stick(1, 0, -1);
             m_Game.Frames(5);
             m_Game.Stick(1, 0, 0);
@@ -248,14 +213,14 @@ namespace DualZone360.Tests
         public void PanicCooperativeSavesPlayer2WithoutCampaignMedals()
         {
             m_Game.ToMainMenu();
-            StartPlay(3);
+            m_Game.StartPlay(3);
             m_Game.Stick(1, 1, 1);
             m_Game.Frames(5);
             Assert.True(m_Game.Run(() => Ship(2).m_v3fPosition.Z) > 5);
             Assert.Equal(0, m_Game.Run(() => Ship(1).m_v3fPosition.Z));
 
             m_Game.Run(() => { for (int i = 0; i < 3; i++) Ship(1).Die(); });
-            WaitTop<PauseMenuScreen>();
+            m_Game.WaitFor<PauseMenuScreen>();
             SaveGame player2 = Save("Player 2");
             Assert.Equal(1, player2.m_iMaxLevelCoop);
             Assert.All(player2.m_aLevelCooperativeAwards, award => Assert.Equal(0, award));
@@ -269,7 +234,9 @@ namespace DualZone360.Tests
         public void MedalFollowsTheLivesLeft()
         {
             m_Game.ToMainMenu();
-            StartPlay(0, false);
+            m_Game.ToMode(0);
+            m_Game.Press(0, 0);
+            m_Game.WaitFor<StartLevelScreen>();
             int[][] cases = { new[] { 2, 2, 1 }, new[] { 3, 2, 2 }, new[] { 3, 3, 3 }, new[] { 1, 1, 3 } };
             foreach (int[] c in cases)
             {

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
@@ -19,41 +18,9 @@ namespace DualZone360.Tests
             m_Game = game;
         }
 
-        /// <summary>Steps until the topmost screen is a T and active.</summary>
-        void At<T>() where T : GameScreen
-        {
-            m_Game.Until(() => m_Game.Screens.GetScreens().Last() is T top && top.ScreenState == ScreenState.Active);
-        }
-
-        /// <summary>
-        /// ToMainMenu, then a new main menu the game's way: ToMainMenu keeps a menu that is up with
-        /// whatever entry an earlier test left selected.
-        /// </summary>
-        void Menu()
-        {
-            m_Game.ToMainMenu();
-            m_Game.Run(() => LoadingScreen.Load(m_Game.Screens, false, null, new BackgroundScreen(), new MainMenuScreen(m_Game.Game, m_Game.Graphics)));
-            At<MainMenuScreen>();
-        }
-
         string[] Entries<T>() where T : MenuScreen
         {
             return m_Game.Run(() => GameFixture.Entries(m_Game.Top<T>()).Select(e => e.Text).ToArray());
-        }
-
-        /// <summary>Play, Campaign, Level 1, then accepts the briefing.</summary>
-        GameplayScreen Play()
-        {
-            Menu();
-            m_Game.Press(0, A);
-            At<GameModeScreen>();
-            m_Game.Press(0, A);
-            At<SelectLevelScreen>();
-            m_Game.Press(0, A);
-            At<StartLevelScreen>();
-            m_Game.Press(0, A);
-            At<GameplayScreen>();
-            return m_Game.Top<GameplayScreen>();
         }
 
         /// <summary>
@@ -63,26 +30,26 @@ namespace DualZone360.Tests
         [Fact]
         public void MainMenuOpensItsScreensAndCancelComesBack()
         {
-            Menu();
+            m_Game.ToMainMenu();
             MainMenuScreen main = m_Game.Top<MainMenuScreen>();
 
             m_Game.Press(0, A);
-            At<GameModeScreen>();
+            m_Game.WaitFor<GameModeScreen>();
             Assert.Equal(ScreenState.Hidden, main.ScreenState);
             m_Game.Press(0, B);
-            At<MainMenuScreen>();
+            m_Game.WaitFor<MainMenuScreen>();
 
             m_Game.Press(0, Down);
             m_Game.Press(0, A);
-            At<AwardsMenuScreen>();
+            m_Game.WaitFor<AwardsMenuScreen>();
             m_Game.Press(0, B);
-            At<MainMenuScreen>();
+            m_Game.WaitFor<MainMenuScreen>();
 
             m_Game.Press(0, Down);
             m_Game.Press(0, A);
-            At<CreditsMenuScreen>();
+            m_Game.WaitFor<CreditsMenuScreen>();
             m_Game.Press(0, B);
-            At<MainMenuScreen>();
+            m_Game.WaitFor<MainMenuScreen>();
             Assert.Equal(new[] { "BackgroundScreen", "MainMenuScreen" }, m_Game.Run(() => m_Game.ScreenNames()));
         }
 
@@ -94,7 +61,7 @@ namespace DualZone360.Tests
         [Fact]
         public void ExitAsksAndAcceptingEndsTheGame()
         {
-            Menu();
+            m_Game.ToMainMenu();
             int exiting = 0;
             EventHandler<ExitingEventArgs> onExiting = (s, e) => { exiting++; e.Cancel = true; };
             m_Game.Run(() => m_Game.Game.Exiting += onExiting);
@@ -102,18 +69,17 @@ namespace DualZone360.Tests
             {
                 m_Game.Press(0, Up);
                 m_Game.Press(0, A);
-                At<MessageBoxScreen>();
-                // The message is private; read to check the question asked.
-                Assert.Equal("Exit the game?", typeof(MessageBoxScreen).GetField("message", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(m_Game.Top<MessageBoxScreen>()));
+                m_Game.WaitFor<MessageBoxScreen>();
+                Assert.Equal("Exit the game?", GameFixture.Field<string>(m_Game.Top<MessageBoxScreen>(), "message"));
                 Assert.Equal(ScreenState.Active, m_Game.Top<MainMenuScreen>().ScreenState);
 
                 m_Game.Press(0, B);
-                At<MainMenuScreen>();
+                m_Game.WaitFor<MainMenuScreen>();
                 m_Game.Frames(2);
                 Assert.Equal(0, exiting);
 
                 m_Game.Press(0, A);
-                At<MessageBoxScreen>();
+                m_Game.WaitFor<MessageBoxScreen>();
                 m_Game.Press(0, A);
                 m_Game.Until(() => exiting > 0);
             }
@@ -129,18 +95,19 @@ namespace DualZone360.Tests
         [Fact]
         public void PauseResumesOrQuits()
         {
-            Play();
+            m_Game.ToMainMenu();
+            m_Game.StartPlay(0);
             m_Game.Press(0, Start);
-            At<PauseMenuScreen>();
+            m_Game.WaitFor<PauseMenuScreen>();
             Assert.Equal(new[] { "Resume Game", "Quit" }, Entries<PauseMenuScreen>());
             m_Game.Press(0, A);
-            At<GameplayScreen>();
+            m_Game.WaitFor<GameplayScreen>();
 
             m_Game.Press(0, Start);
-            At<PauseMenuScreen>();
+            m_Game.WaitFor<PauseMenuScreen>();
             m_Game.Press(0, Down);
             m_Game.Press(0, A);
-            At<MainMenuScreen>();
+            m_Game.WaitFor<MainMenuScreen>();
             Assert.Equal(new[] { "BackgroundScreen", "MainMenuScreen" }, m_Game.Run(() => m_Game.ScreenNames()));
         }
 
@@ -151,19 +118,19 @@ namespace DualZone360.Tests
         [Fact]
         public void GameOverOffersRetryWithFullLives()
         {
-            GameplayScreen play = Play();
-            // GameplayScreen's GameMode and GameMode's ships are private.
-            GameMode mode = (GameMode)typeof(GameplayScreen).GetField("m_GameMode", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(play);
-            Player[] ships = new[] { "m_Ship1", "m_Ship2" }.Select(f => (Player)typeof(GameMode).GetField(f, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(mode)).ToArray();
+            m_Game.ToMainMenu();
+            m_Game.StartPlay(0);
+            GameMode mode = m_Game.Run(() => m_Game.Mode);
+            Player[] ships = new[] { "m_Ship1", "m_Ship2" }.Select(f => GameFixture.Field<Player>(mode, f)).ToArray();
             m_Game.Run(() => { ships[0].Die(); ships[0].Die(); ships[0].Die(); });
 
-            At<PauseMenuScreen>();
+            m_Game.WaitFor<PauseMenuScreen>();
             Assert.Equal(new[] { "Retry", "Quit" }, Entries<PauseMenuScreen>());
             m_Game.Press(0, B);
-            At<PauseMenuScreen>();
+            m_Game.WaitFor<PauseMenuScreen>();
 
             m_Game.Press(0, A);
-            At<GameplayScreen>();
+            m_Game.WaitFor<GameplayScreen>();
             Assert.Equal(new[] { 3, 3 }, m_Game.Run(() => ships.Select(s => s.m_iLives).ToArray()));
             Assert.False(m_Game.Run(() => mode.IsGameOver()));
         }
@@ -174,12 +141,12 @@ namespace DualZone360.Tests
         [Fact]
         public void GameModeExitReturnsToTheMainMenu()
         {
-            Menu();
+            m_Game.ToMainMenu();
             m_Game.Press(0, A);
-            At<GameModeScreen>();
+            m_Game.WaitFor<GameModeScreen>();
             m_Game.Press(0, Up);
             m_Game.Press(0, A);
-            At<MainMenuScreen>();
+            m_Game.WaitFor<MainMenuScreen>();
             Assert.Equal(new[] { "BackgroundScreen", "MainMenuScreen" }, m_Game.Run(() => m_Game.ScreenNames()));
         }
 
@@ -237,24 +204,24 @@ namespace DualZone360.Tests
         [Fact]
         public void InputTakesNewPressesFromTheControllingPadAndSeesDisconnects()
         {
-            Menu();
+            m_Game.ToMainMenu();
             m_Game.Run(() => VirtualGamePads.SetButton(0, A, true));
-            At<GameModeScreen>();
+            m_Game.WaitFor<GameModeScreen>();
             m_Game.Frames(10);
             m_Game.Run(() => VirtualGamePads.SetButton(0, A, false));
             m_Game.Frames(2);
             Assert.Equal("GameModeScreen", m_Game.Run(() => m_Game.ScreenNames().Last()));
             m_Game.Press(0, B);
-            At<MainMenuScreen>();
+            m_Game.WaitFor<MainMenuScreen>();
 
             m_Game.Press(1, A);
-            At<GameModeScreen>();
+            m_Game.WaitFor<GameModeScreen>();
             Assert.Equal(PlayerIndex.Two, m_Game.Top<GameModeScreen>().ControllingPlayer);
             m_Game.Press(0, B);
             m_Game.Frames(40);
             Assert.Equal("GameModeScreen", m_Game.Run(() => m_Game.ScreenNames().Last()));
             m_Game.Press(1, B);
-            At<MainMenuScreen>();
+            m_Game.WaitFor<MainMenuScreen>();
 
             InputState input = new InputState();
             Func<bool[]> step = () => { m_Game.Frames(1); return m_Game.Run(() => { input.Update(); return new[] { input.CurrentGamePadStates[1].IsConnected, input.GamePadWasConnected[1] }; }); };

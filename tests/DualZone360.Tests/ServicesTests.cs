@@ -37,18 +37,18 @@ namespace DualZone360.Tests
         public void FinishingALevelSavesItAndSelectLevelShowsIt()
         {
             m_Game.ToMainMenu();
-            Play.Mode(m_Game, 0);
+            m_Game.ToMode(0);
             Assert.Equal(new[] { "Level 1" }, Levels());
             Assert.Equal(0, GoldPixels());
             m_Game.Press(0, 0);
-            Play.StartLevel(m_Game);
+            m_Game.AcceptBriefing();
             Play.FinishLevel(m_Game);
-            m_Game.Until(() => Play.Mode(m_Game).GetCurrentLevel() == 2);
+            m_Game.Until(() => m_Game.Mode.GetCurrentLevel() == 2);
             Assert.True(File.Exists(Path.Combine(m_Game.SaveDir, "DualZone360", "Player 1.sav")));
 
             m_Game.Run(() => LoadingScreen.Load(m_Game.Screens, false, null, new BackgroundScreen(), new MainMenuScreen(m_Game.Game, m_Game.Graphics)));
-            m_Game.Until(() => m_Game.Top<MainMenuScreen>()?.ScreenState == ScreenState.Active);
-            Play.Mode(m_Game, 0);
+            m_Game.WaitFor<MainMenuScreen>();
+            m_Game.ToMode(0);
             Assert.Equal(new[] { "Level 1", "Level 2" }, Levels());
             Assert.True(GoldPixels() > 0);
         }
@@ -61,14 +61,14 @@ namespace DualZone360.Tests
         {
             m_Game.ToMainMenu();
             Play.Save(p => p.m_SaveData.m_iMaxLevel = 12);
-            Play.Mode(m_Game, 0);
+            m_Game.ToMode(0);
             Assert.Equal("Level 12", Levels()[11]);
             m_Game.Press(0, 0);
-            Play.StartLevel(m_Game);
-            Assert.Equal(10, m_Game.Run(() => Play.Mode(m_Game).GetCurrentLevel()));
+            m_Game.AcceptBriefing();
+            Assert.Equal(10, m_Game.Run(() => m_Game.Mode.GetCurrentLevel()));
             m_Game.Run(() => m_Game.Top<GameplayScreen>().StartNextLevel());
-            Play.StartLevel(m_Game);
-            Assert.Equal(30, m_Game.Run(() => Play.Mode(m_Game).GetCurrentLevel()));
+            m_Game.AcceptBriefing();
+            Assert.Equal(30, m_Game.Run(() => m_Game.Mode.GetCurrentLevel()));
             Play.FinishLevel(m_Game);
             m_Game.Until(() => m_Game.Top<EndTrialScreen>() != null);
         }
@@ -80,11 +80,10 @@ namespace DualZone360.Tests
         public void TrialPanicEndsAfterTwoMinutes()
         {
             m_Game.ToMainMenu();
-            Play.Mode(m_Game, 2);
-            m_Game.Until(() => m_Game.Top<GameplayScreen>()?.ScreenState == ScreenState.Active);
+            m_Game.ToMode(2);
             m_Game.Run(() =>
             {
-                Level level = Play.Get<Level>(Play.Mode(m_Game), "m_Level");
+                Level level = GameFixture.Field<Level>(m_Game.Mode, "m_Level");
                 level.Update(119.9f - level.GetPlayTime(), true);
                 Assert.False(level.IsLevelCompleted());
                 level.Update(0.2f, true);
@@ -106,8 +105,8 @@ namespace DualZone360.Tests
             Play.Save(p => p.m_SaveData.m_iGameCompletedSoloAward = 3);
             m_Game.Press(0, 12);
             m_Game.Press(0, 0);
-            m_Game.Until(() => m_Game.Top<AwardsMenuScreen>()?.ScreenState == ScreenState.Active);
-            PlayerData player = m_Game.Run(() => Play.Get<PlayerData>(m_Game.Top<AwardsMenuScreen>(), "m_PlayerData"));
+            m_Game.WaitFor<AwardsMenuScreen>();
+            PlayerData player = m_Game.Run(() => GameFixture.Field<PlayerData>(m_Game.Top<AwardsMenuScreen>(), "m_PlayerData"));
             Assert.Equal("Player 1", player.m_SaveData.m_Name);
             Assert.NotNull(player.m_Image);
             Assert.True(GoldPixels() > 0);
@@ -123,21 +122,21 @@ namespace DualZone360.Tests
         {
             m_Game.ToMainMenu();
             m_Game.Run(() => Gamer.SignedInGamers.m_Gamers[1] = null);
-            Play.Cooperative(m_Game);
-            PlayerData player2 = m_Game.Run(() => Play.Get<PlayerData>(m_Game.Top<SelectLevelScreen>(), "m_PlayerData2"));
+            m_Game.ToMode(1);
+            PlayerData player2 = m_Game.Run(() => GameFixture.Field<PlayerData>(m_Game.Top<SelectLevelScreen>(), "m_PlayerData2"));
             Assert.Equal((PlayerIndex.Two, "Player 2"), (player2.m_Index, player2.m_SaveData.m_Name));
             Assert.Equal("Player 2", Gamer.SignedInGamers[PlayerIndex.Two].Gamertag);
             m_Game.Press(0, 0);
-            Play.StartLevel(m_Game);
+            m_Game.AcceptBriefing();
             m_Game.Run(() => VirtualGamePads.Detach(1));
             m_Game.Until(() => m_Game.Top<PauseMenuScreen>() != null);
-            Assert.Equal("Player 2 Disconnected", m_Game.Run(() => Play.Get<string>(m_Game.Top<PauseMenuScreen>(), "menuTitle")));
+            Assert.Equal("Player 2 Disconnected", m_Game.Run(() => GameFixture.Field<string>(m_Game.Top<PauseMenuScreen>(), "menuTitle")));
             Assert.Equal(1, m_Game.Run(() => VirtualGamePads.Attach()));
             m_Game.Frames(2);
             m_Game.Press(1, 0);
             m_Game.Until(() => m_Game.Top<PauseMenuScreen>() == null);
 
-            Player ship2 = m_Game.Run(() => Play.Get<Player>(Play.Mode(m_Game), "m_Ship2"));
+            Player ship2 = m_Game.Run(() => GameFixture.Field<Player>(m_Game.Mode, "m_Ship2"));
             float x = m_Game.Run(() => ship2.m_v3fPosition.X);
             m_Game.Stick(1, 0, 1);
             m_Game.Frames(5);
@@ -182,7 +181,7 @@ namespace DualZone360.Tests
             m_Game.Run(() =>
             {
                 GameMode gameMode = Play.NewGameMode(m_Game, EGameMode.EGM_PANIC_SOLO);
-                List<AwardItem> awards = Play.Get<List<AwardItem>>(Play.Get<AwardSystem>(gameMode, "m_AwardSystem"), "m_aActiveAwards");
+                List<AwardItem> awards = GameFixture.Field<List<AwardItem>>(GameFixture.Field<AwardSystem>(gameMode, "m_AwardSystem"), "m_aActiveAwards");
                 string[] Drop(float fTime, float fRecord, int iKills)
                 {
                     awards.Clear();
@@ -203,26 +202,10 @@ namespace DualZone360.Tests
     }
 
     /// <summary>
-    /// Ways into play. GameplayScreen's GameMode, its ships, world and level, and the level's
-    /// spawn counters are private: reflection reaches them.
+    /// Helpers of the content and services tests. The level's spawn counters are private.
     /// </summary>
     static class Play
     {
-        internal static FieldInfo Field(System.Type type, string field)
-        {
-            return type.GetField(field, BindingFlags.NonPublic | BindingFlags.Instance) ?? Field(type.BaseType, field);
-        }
-
-        internal static T Get<T>(object o, string field)
-        {
-            return (T)Field(o.GetType(), field).GetValue(o);
-        }
-
-        internal static GameMode Mode(GameFixture game)
-        {
-            return Get<GameMode>(game.Top<GameplayScreen>(), "m_GameMode");
-        }
-
         internal static GameMode NewGameMode(GameFixture game, EGameMode mode)
         {
             GameMode gameMode = new GameMode();
@@ -241,43 +224,14 @@ namespace DualZone360.Tests
             return player;
         }
 
-        /// <summary>Main menu: Play, then game mode entry 0 (Campaign), 1 or 2 (Panic).</summary>
-        internal static void Mode(GameFixture game, int entry)
-        {
-            game.Press(0, 0);
-            game.Until(() => game.Top<GameModeScreen>()?.ScreenState == ScreenState.Active);
-            for (int i = 0; i < entry; i++)
-                game.Press(0, 12);
-            game.Press(0, 0);
-            if (entry == 0)
-                game.Until(() => game.Top<SelectLevelScreen>()?.ScreenState == ScreenState.Active);
-        }
-
-        /// <summary>Main menu: Play, Cooperative, pad Two presses Start.</summary>
-        internal static void Cooperative(GameFixture game)
-        {
-            Mode(game, 1);
-            game.Until(() => game.Top<AskNewPlayerScreen>()?.ScreenState == ScreenState.Active);
-            game.Press(1, 6);
-            game.Until(() => game.Top<SelectLevelScreen>()?.ScreenState == ScreenState.Active);
-        }
-
-        /// <summary>Accepts the start-of-level screen, until play is on.</summary>
-        internal static void StartLevel(GameFixture game)
-        {
-            game.Until(() => game.Top<StartLevelScreen>()?.ScreenState == ScreenState.Active);
-            game.Press(0, 0);
-            game.Until(() => game.Top<StartLevelScreen>() == null && game.Top<GameplayScreen>().ScreenState == ScreenState.Active);
-        }
-
         /// <summary>Marks every enemy of the level spawned and none left to kill.</summary>
         internal static void FinishLevel(GameFixture game)
         {
             game.Run(() =>
             {
-                Level level = Get<Level>(Mode(game), "m_Level");
-                Field(typeof(Level), "m_iMaxEnemiesToSpawn").SetValue(level, Get<int>(level, "m_iEnemiesSpawned"));
-                Field(typeof(Level), "m_iKillableEnemies").SetValue(level, 0);
+                Level level = GameFixture.Field<Level>(game.Mode, "m_Level");
+                typeof(Level).GetField("m_iMaxEnemiesToSpawn", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(level, GameFixture.Field<int>(level, "m_iEnemiesSpawned"));
+                typeof(Level).GetField("m_iKillableEnemies", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(level, 0);
             });
         }
 
@@ -296,7 +250,7 @@ namespace DualZone360.Tests
         /// <summary>Where the game's camera shows a point.</summary>
         internal static Vector2 OnScreen(GameFixture game, Vector3 point)
         {
-            Camera camera = Get<World>(Mode(game), "m_World").m_CurrentCamera;
+            Camera camera = GameFixture.Field<World>(game.Mode, "m_World").m_CurrentCamera;
             Vector3 v = game.Game.GraphicsDevice.Viewport.Project(point, camera.m_ProjMatrix, camera.m_ViewMatrix, Matrix.Identity);
             return new Vector2(v.X, v.Y);
         }
