@@ -189,7 +189,8 @@ namespace DualZone360
             // Draw the menu title, with a black shadow one pixel off.
             if (m_bShowMenuTitle)
             {
-                Vector2 titlePosition = new Vector2(viewport.Width / 2 - 50, viewport.Height / 3);
+                // Above the picture that AwardsMenuScreen draws 190 px from the top.
+                Vector2 titlePosition = new Vector2(viewport.Width / 2 - 50, viewport.Height / 6);
                 Vector2 titleOrigin = font.MeasureString(menuTitle) / 2;
                 Color titleColor = new Color((byte)255, (byte)255, (byte)255, TransitionAlpha);
                 Color titleColorShadow = new Color((byte)0, (byte)0, (byte)0, TransitionAlpha);

@@ -32,9 +32,9 @@ namespace DualZone360.ContentGenerator
             string[] kinds = { "completed_solo", "completed_coop", "panic_kills", "panic_time" };
             foreach (string kind in kinds)
             {
-                Texture("Images/Awards/award_" + kind + "1", 192, 64, 205, 127, 50, 255);
-                Texture("Images/Awards/award_" + kind + "2", 192, 64, 192, 192, 192, 255);
-                Texture("Images/Awards/award_" + kind + "3", 192, 64, 255, 215, 0, 255);
+                Texture("Images/Awards/award_" + kind + "1", 128, 64, 205, 127, 50, 255);
+                Texture("Images/Awards/award_" + kind + "2", 128, 64, 192, 192, 192, 255);
+                Texture("Images/Awards/award_" + kind + "3", 128, 64, 255, 215, 0, 255);
             }
             Texture("Images/Awards/award_level_bronze", 64, 64, 205, 127, 50, 255);
             Texture("Images/Awards/award_level_silver", 64, 64, 192, 192, 192, 255);
