@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 
@@ -145,6 +146,25 @@ namespace DualZone360.Tests
             m_Game.Press(0, A);
             m_Game.WaitFor<GameModeScreen>();
             m_Game.Press(0, Up);
+            m_Game.Press(0, A);
+            m_Game.WaitFor<MainMenuScreen>();
+            Assert.Equal(new[] { "BackgroundScreen", "MainMenuScreen" }, m_Game.Run(() => m_Game.ScreenNames()));
+        }
+
+        /// <summary>
+        /// EndGameScreen: outside the trial (a test's own setting) the levels run on to 50, and
+        /// finishing 50 ends the game; select goes back to the main menu.
+        /// </summary>
+        [Fact]
+        public void FinishingLevelFiftyEndsTheGame()
+        {
+            m_Game.ToMainMenu();
+            m_Game.Run(() => Guide.SimulateTrialMode = false);
+            m_Game.StartPlay(0);
+            Assert.Equal(Enumerable.Range(2, 49).Append(50),
+                         m_Game.Run(() => Enumerable.Range(0, 50).Select(i => { m_Game.Mode.StartNextLevel(); return m_Game.Mode.GetCurrentLevel(); }).ToArray()));
+            Play.FinishLevel(m_Game);
+            m_Game.WaitFor<EndGameScreen>();
             m_Game.Press(0, A);
             m_Game.WaitFor<MainMenuScreen>();
             Assert.Equal(new[] { "BackgroundScreen", "MainMenuScreen" }, m_Game.Run(() => m_Game.ScreenNames()));
