@@ -30,14 +30,9 @@ namespace DualZone360.Tests
                 m_Game.Stick(axis / 4, axis % 4, 0);
         }
 
-        static T Field<T>(object owner, string name)
-        {
-            return GameFixture.Field<T>(owner, name);
-        }
-
         GameMode Mode { get { return m_Game.Mode; } }
-        Player Ship(int i) { return Field<Player>(Mode, "m_Ship" + i); }
-        World World { get { return Field<World>(Mode, "m_World"); } }
+        Player Ship(int i) { return GameFixture.Field<Player>(Mode, "m_Ship" + i); }
+        World World { get { return GameFixture.Field<World>(Mode, "m_World"); } }
 
         string SavePath(string name)
         {
@@ -60,7 +55,7 @@ namespace DualZone360.Tests
             m_Game.ToMainMenu();
             m_Game.StartPlay(0);
             Assert.Equal((1, 5, new Vector3(-25, 1, 0), new Vector3(25, 1, 0)),
-                         m_Game.Run(() => (Mode.GetCurrentLevel(), Field<Level>(Mode, "m_Level").GetEnemiesLeft(), Ship(1).m_v3fPosition, Ship(2).m_v3fPosition)));
+                         m_Game.Run(() => (Mode.GetCurrentLevel(), GameFixture.Field<Level>(Mode, "m_Level").GetEnemiesLeft(), Ship(1).m_v3fPosition, Ship(2).m_v3fPosition)));
 
             m_Game.Stick(0, 1, -1);
             m_Game.Stick(0, 3, 1);
@@ -97,7 +92,7 @@ namespace DualZone360.Tests
             Enemy[] enemies = m_Game.Run(() => Enumerable.Range(0, World.GetNumEnemies()).Select(i => World.GetEnemy(i)).ToArray());
             Assert.DoesNotContain(prey, enemies);
             Assert.Contains(own, enemies);
-            Assert.Equal(1, m_Game.Run(() => Field<PlayerData>(Mode, "m_PlayerData1").m_iPanicSoloKills));
+            Assert.Equal(1, m_Game.Run(() => GameFixture.Field<PlayerData>(Mode, "m_PlayerData1").m_iPanicSoloKills));
         }
 
         /// <summary>
@@ -112,7 +107,7 @@ namespace DualZone360.Tests
             m_Game.Run(() =>
             {
                 for (int i = 0; i < 5; i++)
-                    Field<Level>(Mode, "m_Level").CreateNewEnemy();
+                    GameFixture.Field<Level>(Mode, "m_Level").CreateNewEnemy();
                 while (World.GetNumEnemies() > 0)
                     Mode.KillEnemy(World.GetEnemy(0));
             });
@@ -176,7 +171,7 @@ namespace DualZone360.Tests
             m_Game.Run(() => { for (int i = 0; i < 3; i++) Ship(1).Die(); });
             m_Game.WaitFor<PauseMenuScreen>();
 
-            PlayerData player = m_Game.Run(() => Field<PlayerData>(Mode, "m_PlayerData1"));
+            PlayerData player = m_Game.Run(() => GameFixture.Field<PlayerData>(Mode, "m_PlayerData1"));
             Assert.Equal(1, player.m_iPanicSoloKills);
             Assert.True(player.m_fPanicSoloTime > 0.5f);
             SaveGame saved = Save("Player 1");
