@@ -210,7 +210,7 @@ namespace DualZone360
 
 
 
-            spriteBatch.Begin();
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             // Draw Background Panel
             spriteBatch.Draw(backTexture, (viewportSize / 2) - (backSize / 2), color);
@@ -242,7 +242,7 @@ namespace DualZone360
             Color colorOption = new Color(255, 255, 255, (int)TransitionAlpha);
                    
 
-            spriteBatch.Begin();
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             // Draw the ')' button.
             float fOffsetY = 40;

@@ -186,7 +186,7 @@ namespace DualZone360
             // Nothing is drawn until a gamer is signed in and the selector has been started.
             if (MyGamer != null && m_bStorageSelected)
             {
-                spriteBatch.Begin();
+                spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
                 //Draw Player Icon
                 spriteBatch.Draw(m_PlayerData.m_Image, new Vector2(viewport.Width / 2 - m_PlayerData.m_Image.Width / 2,

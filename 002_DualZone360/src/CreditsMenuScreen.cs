@@ -78,7 +78,7 @@ namespace DualZone360
              SpriteFont font = ScreenManager.Font;
              Viewport viewport = ScreenManager.GraphicsDevice.Viewport;
 
-             spriteBatch.Begin();
+             spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
              Color color = Microsoft.Xna.Framework.Color.WhiteSmoke;
              Color titleColor = Color.Black;
             

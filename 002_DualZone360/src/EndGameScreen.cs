@@ -78,7 +78,7 @@ namespace DualZone360
             Color color = new Color(Color.White, TransitionAlpha);
             Color colorBlack = new Color(Color.Black, TransitionAlpha);
 
-            spriteBatch.Begin();
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             // The background and the text are centred on the viewport.
             spriteBatch.Draw(backTexture, viewportSize / 2 - backSize / 2, color);

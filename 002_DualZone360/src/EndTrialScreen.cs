@@ -111,7 +111,7 @@ namespace DualZone360
 
 
             // Draw the background rectangle.
-            spriteBatch.Begin();
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             Rectangle viewRectFull = new Rectangle(0, 0, viewport.Width, viewport.Height );
             // The background is stretched over the full viewport, not just the title-safe area.
@@ -143,7 +143,7 @@ namespace DualZone360
             Vector2 position;
             SpriteFont fontMedium = this.ScreenManager.FontButtons;
 
-            spriteBatch.Begin();
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             float fHeight = 40.0f;
 

@@ -243,7 +243,7 @@ namespace DualZone360
             // Draw spawning screen
             if (IsSpawning())
             {
-                m_SpriteBatch.Begin();
+                m_SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
                 // Get screen space coordinates
                 Camera cam = m_World.m_CurrentCamera;

@@ -112,7 +112,7 @@ namespace DualZone360
         public void Draw(SpriteBatch spriteBatch)
         {
            // Begin drawing
-            spriteBatch.Begin();
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             int iCount = m_aItems.Count;
             string sName = "";

@@ -919,7 +919,7 @@ namespace DualZone360
             // Draw particle emitter 2d
             m_ParticleEmitter2d.Draw( spriteBatch );
             // Draw strings
-            spriteBatch.Begin();
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
             Rectangle safeArea = m_Viewport.TitleSafeArea;
             // Draw player 1 name and lives
             spriteBatch.DrawString(m_GameFontSmall, m_PlayerData1.m_SaveData.m_Name, new Vector2(safeArea.Left, safeArea.Top+20) + Vector2.One, Color.Black);

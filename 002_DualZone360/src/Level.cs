@@ -1003,7 +1003,7 @@ namespace DualZone360
 
 		public void Draw( SpriteBatch spriteBatch )
 		{
-			spriteBatch.Begin();
+			spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 			int iNumLayers = m_aMystLayers.Count();
 			for (int i = 0; i < iNumLayers; i++)
 			{

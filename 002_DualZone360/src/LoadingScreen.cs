@@ -145,7 +145,7 @@ namespace DualZone360
 				Color color = new Color(255, 255, 255, (int)TransitionAlpha);
 
                 // Draw the text.
-                spriteBatch.Begin();
+                spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
                 
                 // The panel is centred the same way and drawn before the text, which sits on top.
                 // Both fade with TransitionAlpha.

@@ -172,7 +172,7 @@ namespace DualZone360
             else
                 position.X += transitionOffset * 512;
 
-            spriteBatch.Begin();
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             // Draw each menu entry in turn.
             for (int i = 0; i < menuEntries.Count; i++)
@@ -225,7 +225,7 @@ namespace DualZone360
             float scale = 0.5f + pulsate * 0.05f;
             float positionY = safeArea.Bottom - 80.0f + transitionOffset * 100;
 
-            spriteBatch.Begin();
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             if (menuEntries.Count > 0)
             {

@@ -155,7 +155,7 @@ namespace DualZone360
             Color color = new Color((byte)255, (byte)255, (byte)255, TransitionAlpha);               
 
 			// Draw the background rectangle.
-			spriteBatch.Begin();
+			spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
 			// The background is centred on the viewport whatever the text size, so a long message
 			// can spill past it.
@@ -180,7 +180,7 @@ namespace DualZone360
             Vector2 position;
             SpriteFont fontMedium = this.ScreenManager.FontButtons;
             
-            spriteBatch.Begin();
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
             
             float fHeight = 40.0f;
 

@@ -90,7 +90,7 @@ namespace DualZone360
             Vector2 v2fTextCenter = new Vector2(m_ParticleTexture.Width / 2, m_ParticleTexture.Height / 2);
             Vector2 v2fTextCenter2 = new Vector2(m_ParticleTexture2.Width / 2, m_ParticleTexture2.Height / 2);
 
-            sb.Begin();
+            sb.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
             foreach (Particle2d pParticle in m_aParticles)
             {
                 // The origin is Vector2.Zero, so centring comes only from the subtracted offset.

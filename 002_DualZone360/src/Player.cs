@@ -188,7 +188,7 @@ namespace DualZone360
                 mesh.Draw();
             }
 
-            m_SpriteBatch.Begin();
+            m_SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
             Camera camera = m_World.m_CurrentCamera;
             // World is Identity because m_v3fPosition is already in world space.
             Vector3 v3fAux = m_World.m_Graphics.GraphicsDevice.Viewport.Project(m_v3fPosition, camera.m_ProjMatrix, camera.m_ViewMatrix, Matrix.Identity);

@@ -442,7 +442,7 @@ namespace DualZone360
             else
                 position.X += transitionOffset * 512;
 
-            spriteBatch.Begin();
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             int iFirstLevel = 0;
             int iLastLevel = 0;

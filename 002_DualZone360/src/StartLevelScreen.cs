@@ -193,7 +193,7 @@ namespace DualZone360
             color = new Color(Color.White, TransitionAlpha);
             Color shadowColor = new Color(Color.Black, TransitionAlpha);
 
-            spriteBatch.Begin();
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
             // Draw background image
             spriteBatch.Draw(backTexture, new Vector2(titleSafeArea.Center.X - backTexture.Width/2, titleSafeArea.Top + 10), color);
 
@@ -223,7 +223,7 @@ namespace DualZone360
 
             SpriteFont buttonsFont = ScreenManager.FontButtons;
 
-            spriteBatch.Begin();
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             float fYOffset = 40;
             aButtonPos = new Vector2(viewport.TitleSafeArea.Left + 100, yPos);

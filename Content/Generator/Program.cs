@@ -19,8 +19,8 @@ namespace DualZone360.ContentGenerator
         {
             m_sRoot = args.Length > 0 ? args[0] : "Content/Generated";
 
-            // Textures: solid colours, alpha premultiplied; the billboards drawn over ships and
-            // the mist are see-through. Full-screen images match 1280x720.
+            // Textures: solid colours, alpha not premultiplied, as the game's sprites blend; the
+            // billboards drawn over ships and the mist are see-through. Full-screen images match 1280x720.
             Texture("blank", 4, 4, 255, 255, 255, 255);
             Texture("gradient", 64, 64, 128, 128, 128, 255);
             Texture("Images/DualZoneScreen", 1280, 720, 16, 24, 64, 255);
@@ -41,9 +41,9 @@ namespace DualZone360.ContentGenerator
             Texture("Images/Awards/award_level_gold", 64, 64, 255, 215, 0, 255);
             Texture("Particles2d/enemydie", 64, 64, 255, 255, 255, 255);
             Texture("Particles2d/explosion", 32, 32, 255, 255, 255, 255);
-            Texture("Particles2d/billboard_nacimiento", 128, 128, 96, 96, 96, 96);
-            Texture("Particles2d/billboard_nacimiento2", 128, 128, 96, 96, 96, 96);
-            Texture("Particles2d/bruma", 512, 256, 48, 48, 48, 48);
+            Texture("Particles2d/billboard_nacimiento", 128, 128, 255, 255, 255, 96);
+            Texture("Particles2d/billboard_nacimiento2", 128, 128, 255, 255, 255, 96);
+            Texture("Particles2d/bruma", 512, 256, 255, 255, 255, 48);
             Texture("Particles2d/smoke", 32, 32, 255, 255, 255, 255);
 
             // Models: a profile of (radius, height) pairs turned about the Y axis. The first mesh's

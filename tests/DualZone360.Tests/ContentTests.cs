@@ -72,6 +72,27 @@ namespace DualZone360.Tests
             Assert.True(Near(frame, at[2], c => c.R > 40 && c.R == c.G && c.G == c.B), "grey arena");
         }
 
+        /// <summary>
+        /// Sprites blend as XNA 3.1 drew them, by straight alpha: once ship 1's invulnerability has
+        /// run out in Campaign, the corners of its 32-pixel spawn billboard show the grey arena
+        /// and no tint of the ship's colour.
+        /// </summary>
+        [Fact]
+        public void TheSpawnBillboardFadesOutWithTheInvulnerability()
+        {
+            m_Game.ToMainMenu();
+            m_Game.StartPlay(0);
+            Player ship = m_Game.Run(() => GameFixture.Field<Player>(m_Game.Mode, "m_Ship1"));
+            m_Game.Until(() => !ship.IsInvulnerable(), 400);
+            Color[] frame = Play.Frame(m_Game);
+            Vector2 at = m_Game.Run(() => Play.OnScreen(m_Game, ship.m_v3fPosition));
+            foreach (Vector2 corner in new[] { new Vector2(-15, -15), new Vector2(14, -15), new Vector2(-15, 14), new Vector2(14, 14) })
+            {
+                Color c = frame[(int)(at.Y + corner.Y) * 1280 + (int)(at.X + corner.X)];
+                Assert.True(c.R > 40 && c.R == c.G && c.G == c.B, "arena at " + corner + ": " + c);
+            }
+        }
+
         static bool Near(Color[] frame, Vector2 at, System.Func<Color, bool> colour)
         {
             return Enumerable.Range(-2, 5).Any(dy => Enumerable.Range(-2, 5).Any(dx => colour(frame[((int)at.Y + dy) * 1280 + (int)at.X + dx])));
