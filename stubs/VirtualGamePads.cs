@@ -2,7 +2,8 @@
 // in-process (after the Game constructor has started SDL); MonoGame reports each as a connected
 // pad from the next frames. With DUALZONE_VIRTUAL_PADS=N (1-4) the GamerServicesComponent
 // attaches N of them at start and drives pads One and Two from the keyboard every frame:
-//   pad One: left stick W/A/S/D, right stick I/J/K/L, A = Z, B = X, Start = C
+//   pad One: left stick W/A/S/D, right stick I/J/K/L, A = Z, B = X, X = Q, Back = Backspace,
+//            Start = C
 //   pad Two: left stick T/F/G/H, Start = V
 // Tests drive pads directly with Attach, SetAxis, SetButton and Detach.
 using System;
@@ -96,6 +97,8 @@ namespace DualZone360
                 SetAxis(0, 3, Axis(keys, Keys.I, Keys.K));
                 SetButton(0, 0, keys.IsKeyDown(Keys.Z));
                 SetButton(0, 1, keys.IsKeyDown(Keys.X));
+                SetButton(0, 2, keys.IsKeyDown(Keys.Q));
+                SetButton(0, 4, keys.IsKeyDown(Keys.Back));
                 SetButton(0, 6, keys.IsKeyDown(Keys.C));
             }
             if (m_bKeyboard[1])
