@@ -22,32 +22,29 @@ namespace DualZone360
                 {
                     // Open a storage container.
                     string filename = playerData.m_SaveData.m_Name + ".sav";
-                    StorageContainer container = playerData.m_StorageDevice.OpenContainer(StorageContainer.TitleLocation);
-
-                    // Get the path of the save game.
-                    string savePath = Path.Combine(container.Path, filename);
-
-                    // Check to see whether the save exists.
-                    if (File.Exists(savePath))
+                    // The container is disposed when the block ends, also when reading throws.
+                    using (StorageContainer container = playerData.m_StorageDevice.OpenContainer(StorageContainer.TitleLocation))
                     {
-                        // Open the file.
-                        FileStream stream = File.Open(savePath, FileMode.Open);
+                        // Get the path of the save game.
+                        string savePath = Path.Combine(container.Path, filename);
 
-                        // Read the data from the file.
-                        XmlSerializer serializer = new XmlSerializer(typeof(SaveGame));
-                        // Replaces the whole SaveGame object rather than copying fields into it.
-                        playerData.m_SaveData = (SaveGame)serializer.Deserialize(stream);
-
-                        // Close the file.
-                        stream.Close();
-
-                        // Dispose the container, to commit changes.
-                        container.Dispose();
-                    }
-                    else
-                    {
-                        // No savegame, then init default
-                        InitPlayerData(playerData);
+                        // Check to see whether the save exists.
+                        if (File.Exists(savePath))
+                        {
+                            // Open the file; it is closed when the block ends.
+                            using (FileStream stream = File.Open(savePath, FileMode.Open))
+                            {
+                                // Read the data from the file.
+                                XmlSerializer serializer = new XmlSerializer(typeof(SaveGame));
+                                // Replaces the whole SaveGame object rather than copying fields into it.
+                                playerData.m_SaveData = (SaveGame)serializer.Deserialize(stream);
+                            }
+                        }
+                        else
+                        {
+                            // No savegame, then init default
+                            InitPlayerData(playerData);
+                        }
                     }
                 }
                 catch
@@ -68,23 +65,20 @@ namespace DualZone360
                 {
                     // Open a storage container.
                     string filename = playerData.m_SaveData.m_Name + ".sav";
-                    StorageContainer container = playerData.m_StorageDevice.OpenContainer(StorageContainer.TitleLocation);
+                    // Dispose the container when the block ends, to commit changes.
+                    using (StorageContainer container = playerData.m_StorageDevice.OpenContainer(StorageContainer.TitleLocation))
+                    {
+                        // Get the path of the save game.
+                        string savePath = Path.Combine(container.Path, filename);
 
-                    // Get the path of the save game.
-                    string savePath = Path.Combine(container.Path, filename);
-
-                    // Open the file, creating it if necessary.
-                    FileStream stream = File.Open(savePath, FileMode.Create);
-
-                    // Convert the object to XML data and put it in the stream.
-                    XmlSerializer serializer = new XmlSerializer(typeof(SaveGame));
-                    serializer.Serialize(stream, playerData.m_SaveData);
-
-                    // Close the file.
-                    stream.Close();
-
-                    // Dispose the container, to commit changes.
-                    container.Dispose();
+                        // Open the file, creating it if necessary; it is closed when the block ends.
+                        using (FileStream stream = File.Open(savePath, FileMode.Create))
+                        {
+                            // Convert the object to XML data and put it in the stream.
+                            XmlSerializer serializer = new XmlSerializer(typeof(SaveGame));
+                            serializer.Serialize(stream, playerData.m_SaveData);
+                        }
+                    }
                 }
                 catch
                 {

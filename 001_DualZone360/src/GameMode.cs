@@ -1205,10 +1205,10 @@ namespace DualZone360
             // vibration
             if (m_GameData.m_eGameMode == EGameMode.EGM_SOLO || m_GameData.m_eGameMode == EGameMode.EGM_PANIC_SOLO)
             {
-                // The motor flags are set by comparing controller indexes. If both PlayerData
-                // entries share one index, both motors start.
-                playerData.m_bVibrateLeft = playerData.m_Index == m_PlayerData1.m_Index;
-                playerData.m_bVibrateRight = playerData.m_Index == m_PlayerData2.m_Index;
+                // The left motor marks player 1 and the right motor player 2, so a pad that
+                // drives both ships signals which one died.
+                playerData.m_bVibrateLeft = playerData == m_PlayerData1;
+                playerData.m_bVibrateRight = playerData == m_PlayerData2;
             }
             else
             {

@@ -42,8 +42,8 @@ namespace DualZone360
         public void AddWayPoint(Vector3 v3fTarget)
         {
             m_aPath.Add(v3fTarget);
-            // Adding a waypoint starts movement. GoTo only replaces the path and leaves
-            // m_bIsMoving unchanged.
+            // Adding a waypoint starts movement. GoTo replaces the path and starts a new leg from
+            // the current position.
             m_bIsMoving = true;
         }
 
@@ -52,6 +52,8 @@ namespace DualZone360
             m_aPath.Clear();
             m_aPath.Add(v3fTarget);
             m_iCurrentWaypoint = 0;
+            m_v3fOrigin = m_v3fPosition;
+            m_bIsMoving = true;
         }
 
         public void Update(float fElapsedSec)

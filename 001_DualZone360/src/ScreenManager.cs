@@ -193,7 +193,8 @@ namespace DualZone360
 					// Set the default data
 					m_aPlayers[iIndex].FlushDynamicData();
 					m_aPlayers[iIndex].m_SaveData           = new SaveGame(0);
-					m_aPlayers[iIndex].m_SaveData.m_Name    = "Player " + e.Gamer.PlayerIndex.ToString();
+					m_aPlayers[iIndex].m_SaveData.m_Name    = "Player " + (1 + iIndex).ToString();
+					m_aPlayers[iIndex].m_Image              = Game.Content.Load<Texture2D>("Images\\unknown_player");
 				}
 			}
 		}

@@ -25,7 +25,7 @@ namespace DualZone360
         bool m_bStorageSelected;
         /// <summary>
         /// True once the sign-in guide has been shown. When the guide later closes with no
-        /// signed-in gamer or no selector started, the screen exits.
+        /// signed-in gamer, the screen exits.
         /// </summary>
         bool m_bGuideOpened;
 
@@ -152,11 +152,15 @@ namespace DualZone360
             }
             else if (Guide.IsVisible == false && m_bGuideOpened == true )
             {
-                // Sign-in was shown and the guide has closed again. Without a gamer or a started
-                // selector, the screen leaves.
-                if (MyGamer == null || m_bStorageSelected == false) 
+                // Sign-in was shown and the guide has closed again. Without a gamer the screen
+                // leaves; a gamer who signed in there gets the selector started.
+                if (MyGamer == null) 
                 {
                     ExitScreen();
+                }
+                else if (m_bStorageSelected == false)
+                {
+                    LoadPlayerData();
                 }
             }
         }

@@ -31,22 +31,22 @@ namespace DualZone360
                     // name included.
                     string filename = playerData.m_SaveData.m_Name + ".sav";
                  
-                    StorageContainer container = playerData.m_StorageDevice.OpenContainer(StorageContainer.TitleLocation);
-                    string filePath = Path.Combine(container.Path, filename);
-
-                    if (File.Exists(filePath))
+                    using (StorageContainer container = playerData.m_StorageDevice.OpenContainer(StorageContainer.TitleLocation))
                     {
-                        FileStream file = File.Open(filePath, FileMode.Open);
+                        string filePath = Path.Combine(container.Path, filename);
 
-                        XmlSerializer serializer = new XmlSerializer(typeof(SaveGame));
-                        playerData.m_SaveData = (SaveGame)serializer.Deserialize(file);
-
-                        file.Close();
-                        container.Dispose();
-                    }
-                    else
-                    {
-                        InitPlayerData(playerData);
+                        if (File.Exists(filePath))
+                        {
+                            using (FileStream file = File.Open(filePath, FileMode.Open))
+                            {
+                                XmlSerializer serializer = new XmlSerializer(typeof(SaveGame));
+                                playerData.m_SaveData = (SaveGame)serializer.Deserialize(file);
+                            }
+                        }
+                        else
+                        {
+                            InitPlayerData(playerData);
+                        }
                     }
                 }
                 catch
@@ -73,16 +73,16 @@ namespace DualZone360
                 {
                     string filename = playerData.m_SaveData.m_Name + ".sav";
                  
-                    StorageContainer container = playerData.m_StorageDevice.OpenContainer(StorageContainer.TitleLocation);
-                    string filePath = Path.Combine(container.Path, filename);
+                    using (StorageContainer container = playerData.m_StorageDevice.OpenContainer(StorageContainer.TitleLocation))
+                    {
+                        string filePath = Path.Combine(container.Path, filename);
 
-                    FileStream file = File.Open(filePath, FileMode.Create);
-
-                    XmlSerializer serializer = new XmlSerializer(typeof(SaveGame));
-                    serializer.Serialize(file, playerData.m_SaveData);
-
-                    file.Close();
-                    container.Dispose();
+                        using (FileStream file = File.Open(filePath, FileMode.Create))
+                        {
+                            XmlSerializer serializer = new XmlSerializer(typeof(SaveGame));
+                            serializer.Serialize(file, playerData.m_SaveData);
+                        }
+                    }
                 }
                 catch
                 {

@@ -1209,10 +1209,10 @@ namespace DualZone360
                 (EGameMode.EGM_PANIC_SOLO == m_GameData.m_eGameMode ) )
             {
                 // In solo modes both PlayerData entries may share one pad. The left motor marks
-                // player 1's index and the right motor marks player 2's index, so one controller
-                // signals which ship died.
-                playerData.m_bVibrateLeft  = ( playerData.m_Index == m_PlayerData1.m_Index );
-                playerData.m_bVibrateRight = ( playerData.m_Index == m_PlayerData2.m_Index );
+                // player 1 and the right motor marks player 2, so one controller signals which
+                // ship died.
+                playerData.m_bVibrateLeft  = ( playerData == m_PlayerData1 );
+                playerData.m_bVibrateRight = ( playerData == m_PlayerData2 );
             }
             else
             {

@@ -28,7 +28,7 @@ namespace DualZone360
         }
 
         /// <summary>
-        /// Adding any waypoint starts the light moving.
+        /// Adding any waypoint starts the light moving, and so does GoTo, from where it stands.
         /// </summary>
         public void AddWayPoint(Vector3 v3fTarget)
         {
@@ -41,6 +41,8 @@ namespace DualZone360
             m_aPath.Clear();
             m_aPath.Add(v3fTarget);
             m_iCurrentWaypoint = 0;
+            m_v3fOrigin = m_v3fPosition;
+            m_bIsMoving = true;
         }
 
         public void Update(float fElapsedSec)

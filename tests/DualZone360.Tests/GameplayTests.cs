@@ -247,22 +247,35 @@ namespace DualZone360.Tests
         }
 
         /// <summary>
-        /// A new camera projects before its first update; smoke particles move by velocity times
-        /// age, oldest first, retire after one second, and the system leaves the game's components
-        /// once its content is unloaded.
+        /// A new camera projects before its first update; a light sent on with GoTo, mid-leg or
+        /// stopped, heads there from where it stands; smoke particles move by velocity times age,
+        /// oldest first, retire after one second, and the system leaves the game's components once
+        /// its content is unloaded.
         /// </summary>
         [Fact]
-        public void CameraIsReadyAndSmokeAgesAndRetires()
+        public void CameraIsReadyLightsGoAndSmokeAgesAndRetires()
         {
             m_Game.ToMainMenu();
             ContentManager content = m_Game.Run(() => new ContentManager(m_Game.Game.Content.ServiceProvider, m_Game.Game.Content.RootDirectory));
-            Camera camera = m_Game.Run(() => new World(m_Game.Game, content, m_Game.Graphics).AddCamera("Camera"));
+            World world = m_Game.Run(() => new World(m_Game.Game, content, m_Game.Graphics));
+            Camera camera = m_Game.Run(() => world.AddCamera("Camera"));
             Vector3 centre = m_Game.Run(() =>
             {
                 Viewport viewport = m_Game.Graphics.GraphicsDevice.Viewport;
                 return viewport.Project(new Vector3(0, 0, -10), camera.m_ProjMatrix, camera.m_ViewMatrix, Matrix.Identity) - new Vector3(viewport.Width, viewport.Height, 0) / 2;
             });
             Assert.InRange(new Vector2(centre.X, centre.Y).Length(), 0, 1);
+
+            // A leg takes 20 s at the default speed.
+            Light light = world.AddLight("Light", Vector3.Zero, 100);
+            light.AddWayPoint(new Vector3(20, 0, 0));
+            light.Update(10);
+            light.GoTo(new Vector3(10, 0, 20));
+            light.Update(20);
+            Assert.Equal(new Vector3(10, 0, 20), light.m_v3fPosition);
+            light.GoTo(new Vector3(10, 0, 0));
+            light.Update(20);
+            Assert.Equal(new Vector3(10, 0, 0), light.m_v3fPosition);
 
             SmokeParticleSystem smoke = m_Game.Run(() =>
             {

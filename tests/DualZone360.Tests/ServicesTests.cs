@@ -145,8 +145,8 @@ namespace DualZone360.Tests
         }
 
         /// <summary>
-        /// A bad or missing save, or no device, gives the defaults under the player's name. (Saves
-        /// written and read back are covered by the tests above.)
+        /// A bad or missing save, or no device, gives the defaults under the player's name, and a
+        /// bad save is then written over. (Good saves written and read back are covered above.)
         /// </summary>
         [Fact]
         public void BadOrMissingSavesGiveTheDefaults()
@@ -163,6 +163,8 @@ namespace DualZone360.Tests
                 Assert.Equal((1, 1, name), (save.m_iMaxLevel, save.m_iMaxLevelCoop, save.m_Name));
                 Assert.Equal(Enumerable.Repeat(0, 100), save.m_aLevelAwards.Concat(save.m_aLevelCooperativeAwards));
             }
+            Play.Save(p => p.m_SaveData.m_iMaxLevel = 2);
+            Assert.Equal(2, Play.Save(p => { }).m_SaveData.m_iMaxLevel);
         }
 
         /// <summary>
